@@ -10,6 +10,7 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Runtime.Serialization.Formatters.Binary;
+using Allador.Text;
 
 
 namespace Allador.Windows
