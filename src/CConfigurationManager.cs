@@ -222,7 +222,7 @@ namespace Allador.Windows
         {
             RegistryKey key = OpenRegKey(scope, sConfigKey, false);
             if (key != null)
-                return (double)key.GetValue(sConfigValue, dDefault);
+                return Convert.ToDouble(key.GetValue(sConfigValue, dDefault));
             
             return dDefault;
         }
@@ -517,7 +517,7 @@ namespace Allador.Windows
         public static byte[] ReadConfigBytes(Scope scope, string sConfigKey, string sConfigValue, byte[] bytesDefault)
         {
             RegistryKey key = OpenRegKey(scope, sConfigKey, false);
-            byte[] bytes = null;
+            byte[] bytes = bytesDefault;
             if (key != null)
             {
                 bytes = (byte[])key.GetValue(sConfigValue, bytesDefault);
