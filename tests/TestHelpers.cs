@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using Xunit;
@@ -61,6 +62,31 @@ namespace Allador.Windows.Tests
             Assert.Equal(5, reread.GetInt32("Absent", 5));
             Assert.Equal(7, reread.CreateSubDictionary("Sub").GetInt32("Int", 0));
             Assert.Equal(0, reread.CreateSubDictionary("Other").GetInt32("Int", 0));
+        }
+    }
+
+    /// <summary>
+    /// Collects what is written to the trace listeners while it lives.
+    /// </summary>
+    sealed class TraceCapture : IDisposable
+    {
+        private readonly StringWriter m_Writer = new StringWriter();
+        private readonly TextWriterTraceListener m_Listener;
+
+        public TraceCapture()
+        {
+            m_Listener = new TextWriterTraceListener(m_Writer);
+            Trace.Listeners.Add(m_Listener);
+        }
+
+        public String Text
+        {
+            get { return m_Writer.ToString(); }
+        }
+
+        public void Dispose()
+        {
+            Trace.Listeners.Remove(m_Listener);
         }
     }
 }
