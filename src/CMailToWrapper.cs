@@ -74,8 +74,8 @@ namespace Allador.Windows
                 // a mailto cannot exceed 2080 chars. If it exceeds, nothing happens, so we check.
                 if (mailTo.Length <= 2080)
                 {
-                    // ok, lets roll, don't care for returnvalue
                     System.Diagnostics.Process.Start(mailTo);
+                    bResult = true;
                 }
                 else
                 {
