@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Resources;
 
 namespace Allador.Windows.Properties
@@ -28,7 +27,7 @@ namespace Allador.Windows.Properties
         /// </summary>
         internal static String IDS_MAILTO_COMMAND_TOO_LONG_ERROR
         {
-            get { return ResourceManager.GetString("IDS_MAILTO_COMMAND_TOO_LONG_ERROR", CultureInfo.CurrentUICulture); }
+            get { return ResourceManager.GetString("IDS_MAILTO_COMMAND_TOO_LONG_ERROR"); }
         }
     }
 }
