@@ -123,6 +123,7 @@ namespace Allador.Windows
             {
                 Stream stream = new MemoryStream(bytes);
                 SoapFormatter formatter = new SoapFormatter();
+                formatter.Binder = new CSettingsSerializationBinder(defaultVal == null ? Type.EmptyTypes : new Type[] { defaultVal.GetType() });
                 o = formatter.Deserialize(stream);
             }
             else

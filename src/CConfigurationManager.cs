@@ -788,15 +788,15 @@ namespace Allador.Windows
                                             CDbHelper.ToSqlString(dbObjectFactory, sNewValue));
             }
 
+            DbCommand cmd = null;
             try
             {
                 if (sSql != null)
                 {
                     // Create a new DbCommand to retrieve the information, then assign it a connection.   
-                    DbCommand cmd = dbObjectFactory.CreateCommand(sSql);
+                    cmd = dbObjectFactory.CreateCommand(sSql);
                     cmd.Connection.Open();
                     cmd.ExecuteNonQuery();
-                    cmd.Connection.Close();
                 }
 
                 bSuccess = true;
@@ -808,6 +808,11 @@ namespace Allador.Windows
             catch (Exception e)
             {
                 CTrace.TraceException(e.StackTrace, e.Message, string.Empty);
+            }
+            finally
+            {
+                if ((cmd != null) && (cmd.Connection != null))
+                    cmd.Connection.Close();
             }
 
             return bSuccess;

@@ -132,32 +132,42 @@ namespace Allador.Windows
         {
             IsolatedStorageFileStream stream = null;
             BinaryFormatter binaryFormatter = new BinaryFormatter();
+            binaryFormatter.Binder = new CSettingsSerializationBinder(typeof(Hashtable), typeof(CSettingsValue),
+                typeof(CSettingsValueBinary), typeof(CSettingsValueInt32), typeof(CSettingsValueString));
 
             stream = GetCustomStorageStream(ctx, true, false);
-
-            if (stream.Length > 0)
+            try
             {
-                this.m_UserStorageBuffer = binaryFormatter.Deserialize(stream) as Hashtable;
+                if (stream.Length > 0)
+                {
+                    this.m_UserStorageBuffer = binaryFormatter.Deserialize(stream) as Hashtable;
+                }
+                else
+                {
+                    this.m_UserStorageBuffer = new Hashtable();
+                }
             }
-            else
+            finally
             {
-                this.m_UserStorageBuffer = new Hashtable();
+                stream.Close();
             }
-
-            stream.Close();
 
             stream = GetCustomStorageStream(ctx, false, false);
-
-            if (stream.Length > 0)
+            try
             {
-                this.m_ApplicationStorageBuffer = binaryFormatter.Deserialize(stream) as Hashtable;
+                if (stream.Length > 0)
+                {
+                    this.m_ApplicationStorageBuffer = binaryFormatter.Deserialize(stream) as Hashtable;
+                }
+                else
+                {
+                    this.m_ApplicationStorageBuffer = new Hashtable();
+                }
             }
-            else
+            finally
             {
-                this.m_ApplicationStorageBuffer = new Hashtable();
+                stream.Close();
             }
-
-            stream.Close();
         }
 
         /// <summary>

@@ -51,13 +51,13 @@ namespace Allador.Windows
             String addressesCc = ListToString(m_ccAdresses, ";");
             String addressesBcc = ListToString(m_bccAdresses, ";");
 
-            sBody = sBody.Replace("\r\n", "%0D%0A");
+            sBody = Uri.EscapeDataString(sBody);
 
             String mailTo = "mailto:";
             mailTo += addresses;
             mailTo += addressesCc != String.Empty ? "&cc=" + addressesCc : String.Empty;
             mailTo += addressesBcc != String.Empty ? "&bcc=" + addressesBcc : String.Empty;
-            mailTo += sSubject != String.Empty ? "&subject=" + sSubject : String.Empty;
+            mailTo += sSubject != String.Empty ? "&subject=" + Uri.EscapeDataString(sSubject ?? String.Empty) : String.Empty;
             mailTo += sBody != String.Empty ? "&body=" + sBody : String.Empty;
 
             // "&" are not valid in a mailto, so the first & shall be replaced with ?

@@ -173,6 +173,7 @@ namespace Allador.Windows
                 case RegistryValueKind.DWord:
                     svalue = new CSettingsValueInt32((Int32)value);
                     break;
+                case RegistryValueKind.ExpandString:
                 case RegistryValueKind.String:
                     svalue = new CSettingsValueString((String)value);
                     break;

@@ -131,11 +131,12 @@ namespace Allador.Windows
             CSettingsValue val = null;
             if (GetSettings().TryGetValue(key, out val))
             {
-                return val.GetValue(defaultVal.GetType());
+                return defaultVal != null ? val.GetValue(defaultVal.GetType()) : val.RawValue;
             }
             else 
             {
-                GetSettings().Add(key, CSettingsProviderBase.CreateSettingsValue(defaultVal));
+                if (defaultVal != null)
+                    GetSettings().Add(key, CSettingsProviderBase.CreateSettingsValue(defaultVal));
                 return defaultVal;
             }            
         }

@@ -55,6 +55,7 @@ namespace Allador.Windows
                 // Deserialize the CSettingsValueBinary to the given Type
                 s = new MemoryStream(m_RawValue);
                 SoapFormatter sp = new SoapFormatter();
+                sp.Binder = new CSettingsSerializationBinder(t);
                 v = Convert.ChangeType(sp.Deserialize(s), t);
             }
 

@@ -39,13 +39,13 @@ namespace Allador.Windows.Tests
         [Fact]
         public void MailToHandsTheAddressToTheMailClient()
         {
-            AssertMailClientGets("mailto:a@x.org;b@x.org?cc=c@x.org&bcc=d@x.org&subject=Hello&body=line1%0D%0Aline2", mail =>
+            AssertMailClientGets("mailto:a@x.org;b@x.org?cc=c@x.org&bcc=d@x.org&subject=Q%26A%20%231%20100%25&body=line1%0D%0Aline2", mail =>
             {
                 mail.AddRecipientTo("a@x.org");
                 mail.AddRecipientTo(" b@x.org ");
                 mail.AddRecipientCc("c@x.org");
                 mail.AddRecipientBcc("d@x.org");
-                return mail.MailTo("Hello", "line1\r\nline2");
+                return mail.MailTo("Q&A #1 100%", "line1\r\nline2");
             });
             AssertMailClientGets("mailto:a@x.org", mail =>
             {

@@ -1,5 +1,10 @@
 using System;
+using System.Collections;
 using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 
 namespace Allador.Windows.Tests
@@ -49,6 +54,32 @@ namespace Allador.Windows.Tests
             // A path beyond a file name's length can't be created; the provider falls back to a hashed file name.
             String path = TestHelpers.FreshName() + new String('p', pathLength);
             TestHelpers.AssertRoundTrip(() => new CIsolatedStorageSettingsDictionary(path, "Named.set", isUserScoped));
+        }
+
+        [Fact]
+        public void IsolatedStorageMachineStoreRefusesTypesItNeverWrites()
+        {
+            // Every user of the machine may write the machine store's file.
+            String path = TestHelpers.FreshName();
+            CIsolatedStorageSettingsDictionary settings = new CIsolatedStorageSettingsDictionary(path, "Named.set", false);
+            settings.SetInt32("Int", 1);
+            settings.Save();
+
+            String root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), ".isolated-storage");
+            String file = Directory.GetFiles(root, "*" + path + "*Named.set", SearchOption.AllDirectories).Single();
+            BinaryFormatter formatter = new BinaryFormatter();
+            Hashtable stored;
+            using (FileStream stream = File.OpenRead(file))
+            {
+                stored = (Hashtable)formatter.Deserialize(stream);
+            }
+            stored["Other"] = new SampleObject();
+            using (FileStream stream = File.Create(file))
+            {
+                formatter.Serialize(stream, stored);
+            }
+
+            Assert.Throws<SerializationException>(() => new CIsolatedStorageSettingsDictionary(path, "Named.set", false).GetInt32("Int", 0));
         }
 
         [Fact]

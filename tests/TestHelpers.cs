@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Runtime.Serialization;
 using Xunit;
 
 // The tests share the working directory, the trace listeners and the settings stores.
@@ -60,6 +61,10 @@ namespace Allador.Windows.Tests
             Assert.Equal(new Byte[] { 1, 2, 3 }, reread.GetBytes("Bytes", new Byte[0]));
             Assert.Equal("sample", ((SampleObject)reread.GetSerializableValue("Object", new SampleObject())).Name);
             Assert.Equal(5, reread.GetInt32("Absent", 5));
+            Assert.Equal("text", reread.GetString("String", null));
+            Assert.Null(reread.GetBytes("AbsentBytes", null));
+            // A stored object is read back only as the type of its default.
+            Assert.Throws<SerializationException>(() => reread.GetSerializableValue("Object", new Version()));
             Assert.Equal(7, reread.CreateSubDictionary("Sub").GetInt32("Int", 0));
             Assert.Equal(0, reread.CreateSubDictionary("Other").GetInt32("Int", 0));
         }
