@@ -180,15 +180,24 @@ namespace Allador.Windows
             BinaryFormatter binaryFormatter = new BinaryFormatter();
 
             stream = GetCustomStorageStream(settingsContext, true, true);
-            binaryFormatter.Serialize(stream, this.m_UserStorageBuffer);
-
-            stream.Close();
+            try
+            {
+                binaryFormatter.Serialize(stream, this.m_UserStorageBuffer);
+            }
+            finally
+            {
+                stream.Close();
+            }
 
             stream = GetCustomStorageStream(settingsContext, false, true);
-
-            binaryFormatter.Serialize(stream, this.m_ApplicationStorageBuffer);
-
-            stream.Close();
+            try
+            {
+                binaryFormatter.Serialize(stream, this.m_ApplicationStorageBuffer);
+            }
+            finally
+            {
+                stream.Close();
+            }
         }
 
         /// <summary>

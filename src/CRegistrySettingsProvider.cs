@@ -94,6 +94,7 @@ namespace Allador.Windows
                 val.SerializedValue = regkey.GetValue(setting.Name);
                 val.IsDirty = false;
             }
+            regkey.Close();
             return val;
         }
 
@@ -113,6 +114,7 @@ namespace Allador.Windows
             {
                 regkey.SetValue(propval.Name, propval.SerializedValue);
             }
+            regkey.Close();
         }
 
         protected SettingsPropertyValue ReadDictionaryValue(SettingsContext context, SettingsProperty setting)
@@ -128,6 +130,7 @@ namespace Allador.Windows
             {
                 dict.Add(key, CreateSettingsValue(regkey.GetValue(key), regkey.GetValueKind(key)));
             }
+            regkey.Close();
 
             return new SettingsPropertyValue(setting) { PropertyValue = dict, IsDirty = false };
         }
@@ -137,7 +140,8 @@ namespace Allador.Windows
         {
             foreach (var val in propval.PropertyValue as IDictionary<String, CSettingsValue>)
             {
-                GetCustomRegKey(propval.Property, context).SetValue(val.Key, val.Value.RawValue);
+                using (RegistryKey regkey = GetCustomRegKey(propval.Property, context))
+                    regkey.SetValue(val.Key, val.Value.RawValue);
             }
         }
 
