@@ -472,8 +472,8 @@ namespace Allador.Windows
                 if (sPoints.Length == 2)
                 {
                     Point readPoint = new Point();
-                    readPoint.X = Convert.ToInt32(Convert.ToInt32(sPoints[0]));
-                    readPoint.Y = Convert.ToInt32(Convert.ToInt32(sPoints[1]));
+                    readPoint.X = Convert.ToInt32(sPoints[0]);
+                    readPoint.Y = Convert.ToInt32(sPoints[1]);
 
                     return readPoint;
                 }

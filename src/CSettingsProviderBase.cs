@@ -114,34 +114,34 @@ namespace Allador.Windows
 
 			if (t == typeof(Int32))
 			{
-				val = (CSettingsValue)new CSettingsValueInt32((Int32)v);
+				val = new CSettingsValueInt32((Int32)v);
 			}
 			else if (t == typeof(String))
 			{
-				val = (CSettingsValue)new CSettingsValueString((String)v);
+				val = new CSettingsValueString((String)v);
 			}
 			else if (t == typeof(DateTime))
 			{
-				val = (CSettingsValue)new CSettingsValueString(string.Empty);
+				val = new CSettingsValueString(string.Empty);
 				val.SetValue(v);
 			}
 			else if (t == typeof(Boolean))
 			{
-				val = (CSettingsValue)new CSettingsValueInt32(Convert.ToInt32(v));
+				val = new CSettingsValueInt32(Convert.ToInt32(v));
 			}
 			else if (t == typeof(Double))
 			{
-				val = (CSettingsValue)new CSettingsValueString(string.Empty);
+				val = new CSettingsValueString(string.Empty);
 				val.SetValue(v);
 			}
 			else if (t == typeof(Point))
 			{
-				val = (CSettingsValue)new CSettingsValueString(string.Empty);
+				val = new CSettingsValueString(string.Empty);
 				val.SetValue(v);
 			}
 			else if (t == typeof(Byte[]))
 			{
-				val = (CSettingsValue)new CSettingsValueBinary(null);
+				val = new CSettingsValueBinary(null);
 				val.SetValue(v);
 			}
 
@@ -150,7 +150,7 @@ namespace Allador.Windows
 
 		public static CSettingsValue CreateSerializableSettingsValue(Object v)
 		{
-			CSettingsValue val = (CSettingsValue)new CSettingsValueBinary(null);
+			CSettingsValue val = new CSettingsValueBinary(null);
 			val.SetValue(v);
 			return val;
 		}

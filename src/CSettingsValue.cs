@@ -126,7 +126,7 @@ namespace Allador.Windows
 
         public override Object GetValue(Type t)
         {
-            return Convert.ChangeType(m_RawValue, t); ;
+            return Convert.ChangeType(m_RawValue, t);
         }
 
         public override void SetValue(Object v)

@@ -22,8 +22,7 @@ namespace Allador.Windows.ApplicationSettings
 			fileMap.ExeConfigFilename = sAppConfigPath;
 			// The user level argument is not passed on here; the mapped file is always opened at
 			// ConfigurationUserLevel.None.
-			Configuration _config = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
-			return _config;
+			return ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
 		}
 		public static void SaveConfig(Configuration config)
 		{
@@ -137,8 +136,8 @@ namespace Allador.Windows.ApplicationSettings
 				String[] sCoordinates = sValue.Split(';');
 				if (sCoordinates.Length == 2)
 				{
-					ptReturnValue.X = Convert.ToInt32(Convert.ToInt32(sCoordinates[0]));
-					ptReturnValue.Y = Convert.ToInt32(Convert.ToInt32(sCoordinates[1]));
+					ptReturnValue.X = Convert.ToInt32(sCoordinates[0]);
+					ptReturnValue.Y = Convert.ToInt32(sCoordinates[1]);
 				}
 			}
 			return ptReturnValue;
