@@ -82,7 +82,7 @@ namespace Allador.Windows
 
         public void SetDouble(string key, double v)
         {
-            this.SetInvarantStringValue(key, v);
+            this.SetInvariantStringValue(key, v);
         }
 
         public bool GetBoolean(string key, bool defaultVal)
@@ -158,7 +158,7 @@ namespace Allador.Windows
             return tc.ConvertFromInvariantString(sReadValue);
         }
 
-        private void SetInvarantStringValue(string key, object v)
+        private void SetInvariantStringValue(string key, object v)
         {
             // Get the converter that can convert to\from Invariant string
             TypeConverter tc = TypeDescriptor.GetConverter(v);

@@ -375,9 +375,9 @@ namespace Allador.Windows
         /// </summary>
         /// <param name="context">A SettingsContext class holding the "Path" argument</param>
         /// <param name="isUserScoped">True  if operation is user scoped or false if application (machine) wide</param>
-        /// <param name="overwirteExisitng">True if existing storage should be overwritten</param>
+        /// <param name="overwriteExisting">True if existing storage should be overwritten</param>
         /// <returns>IsolatedStorageFileStream holding the settings</returns>
-        IsolatedStorageFileStream GetCustomStorageStream(SettingsContext context, bool isUserScoped, bool overwirteExisitng)
+        IsolatedStorageFileStream GetCustomStorageStream(SettingsContext context, bool isUserScoped, bool overwriteExisting)
         {
             IsolatedStorageFileStream stream = null;
             string[] paths;
@@ -411,13 +411,13 @@ namespace Allador.Windows
                 fileName = "Settings.set";
             }
 
-            stream = GetStorageStream(pathStr, fileName, isUserScoped, overwirteExisitng);
+            stream = GetStorageStream(pathStr, fileName, isUserScoped, overwriteExisting);
 
             // The stream could not be opened with the given path
             if (stream == null)
             {
                 // Use the hashed name instead
-                stream = GetStorageStream(string.Join(@"\", productPath), GetFileHash(pathStr, fileName), isUserScoped, overwirteExisitng);
+                stream = GetStorageStream(string.Join(@"\", productPath), GetFileHash(pathStr, fileName), isUserScoped, overwriteExisting);
             }
 
             return stream;

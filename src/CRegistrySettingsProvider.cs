@@ -64,7 +64,7 @@ namespace Allador.Windows
         {
             SettingsPropertyValue val = null;
             RegistryKey regkey = null;
-            Object rKey = null;
+            Object rValue = null;
 
             regkey = GetCustomRegKey(setting, context);
 
@@ -73,10 +73,10 @@ namespace Allador.Windows
             if (setting.SerializeAs == SettingsSerializeAs.ProviderSpecific)
             {
                 CSettingsValue v = null;
-                rKey = regkey.GetValue(setting.Name);
-                if (rKey != null)
+                rValue = regkey.GetValue(setting.Name);
+                if (rValue != null)
                 {
-                    v = CreateSettingsValue(rKey, regkey.GetValueKind(setting.Name));
+                    v = CreateSettingsValue(rValue, regkey.GetValueKind(setting.Name));
                     val.PropertyValue = v.GetValue(setting.PropertyType);
                 }
                 else
